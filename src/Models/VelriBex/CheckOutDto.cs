@@ -1,0 +1,7 @@
+namespace NorneLin.Models.VelriBex;
+/// <summary>
+/// Carries only the base success flag and reason text.
+/// </summary>
+public class CheckOutDto : VelriBexBaseDto
+{
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace NorneLin.Models.VelriBex;
+public class GetOrganizationDto : VelriBexBaseDto
+{
+	/// <summary>
+	/// Starts empty, so a response without organizations leaves an empty list.
+	/// </summary>
+	[JsonProperty("organizations")]
+	public List<OrganizationDto> Organizations
+	{
+		get;
+		set;
+	} = new ();
+}
