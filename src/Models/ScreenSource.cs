@@ -6,5 +6,6 @@ namespace NorneLin.Models;
 public enum ScreenSource
 {
     Shifts = 0,
-    ShiftDetails = 1
+    ShiftDetails = 1,
+    AvailableShifts = 2
 }

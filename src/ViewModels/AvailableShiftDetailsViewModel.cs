@@ -117,8 +117,8 @@ namespace NorneLin.ViewModels
                         return;
 
                     //send message to refresh page when we go back
-                    WeakReferenceMessenger.Default.Send(new RefreshAvailableShiftsMessage(isActive: true));
-                    WeakReferenceMessenger.Default.Send(new CloseAddShiftPopupMessage(isActive: true));
+                    WeakReferenceMessenger.Default.Send(new RefreshAvailableShiftsMessage(true));
+                    WeakReferenceMessenger.Default.Send(new CloseAddShiftPopupMessage(true));
 
                     // Awaited inside the try so IsBusy stays set until navigation finishes,
                     // blocking a second tap.

@@ -383,7 +383,7 @@ public partial class AvailableShiftsViewModel : BaseViewModel, IQueryAttributabl
     }
     private void SetOrganizationName(int organizationId)
     {
-        UserSettingsDto? settings = velriBexService.GetUserSettings();
+        UserSettings? settings = velriBexService.GetUserSettings();
         OrganizationDto organization = settings?.Organizations?.Find(o => o.Id == organizationId);
         // The name stays unchanged when the organization is not found in user settings.
         if (organization?.Name is not null)

@@ -28,6 +28,7 @@ public partial class ConfirmAddShiftViewModel: BaseViewModel
     // other confirm screens pass an int Id directly.
     WeakReferenceMessenger.Default.Send(new AddShiftMessage(new CheckInOutMessageDto()
     {
+      ScreenSource = ScreenSource.AvailableShifts,
       ShiftId = int.Parse(ShiftItem.ShiftId),
       OrganizationId = ShiftItem.OrganizationId!,
     }));

@@ -59,6 +59,8 @@ public partial class HomeViewModel : BaseViewModel
   {
     if (m.Value.Equals(true))
     {
+      // Home may have appeared before the sign-in and spent its one fetch then.
+      Globals.HasLoadedOrganizations = false;
       GetUserProfile().ConfigureAwait(false);
     }
   }

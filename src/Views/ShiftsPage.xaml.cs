@@ -1,6 +1,7 @@
 using NorneLin.ViewModels;
 using NorneLin.Models;
 using CommunityToolkit.Maui.Views;
+using CommunityToolkit.Maui.Core.Platform;
 
 namespace NorneLin.Views;
 
@@ -12,6 +13,12 @@ public partial class ShiftsPage : ContentPage
     public ShiftsPage(ShiftsViewModel viewModel)
 	{
         InitializeComponent();
+        ShiftsCollection.ItemTemplate = CreateShiftItemTemplate();
         BindingContext = viewModel;
+    }
+
+    private void SearchBar_SearchButtonPressed(object sender, EventArgs e)
+    {
+        SearchBar.HideKeyboardAsync(CancellationToken.None);
     }
 }
