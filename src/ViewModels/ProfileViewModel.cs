@@ -109,7 +109,9 @@ public partial class ProfileViewModel : BaseViewModel
             {
                 await Toast.Make("Your profile has been updated", textSize: 14).Show();
                 // The edit page closes only on success; on an error it stays open so the user can
-                // correct input.
+                // correct input. IsBusy is cleared first, so the profile page can reload as it
+                // appears.
+                IsBusy = false;
                 await CloseEditProfile();
             }
             else if(result != null && !string.IsNullOrEmpty(result.ErrorMessage))

@@ -212,6 +212,17 @@ public sealed class DeviceHost : IDisposable
 
     void Back()
     {
+        if (alert is { } open)
+        {
+            alert = null;
+            open.Answer.SetResult(false);
+            return;
+        }
+        if (Popup != null)
+        {
+            Popup.CloseAsync(Popup.ResultWhenUserTapsOutsideOfPopup);
+            return;
+        }
         var arrow = Visible(Page).OfType<Image>().FirstOrDefault(i => FileName(i) == "back_arrow" && Tapped(i) != null);
         if (arrow != null)
         {
@@ -285,7 +296,7 @@ public sealed class DeviceHost : IDisposable
             text.AppendLine(open.Arguments.Message);
             text.AppendLine(string.Join(" ", new[] { open.Arguments.Accept, open.Arguments.Cancel }.Where(b => b != null).Select(b => $"[{b}]")));
         }
-        if (Popup == null && Shell.CurrentItem is TabBar && Shell.GetTabBarIsVisible(Page))
+        if (Popup == null && Shell.CurrentItem is TabBar && Shell.GetTabBarIsVisible(Page) && !Shell.Navigation.ModalStack.Contains(Page))
         {
             text.AppendLine("--- tabs: Home | Profile | Logout");
         }
