@@ -354,6 +354,6 @@ public sealed class DeviceHost : IDisposable
         var document = new HtmlDocument();
         document.LoadHtml(html);
         var body = document.DocumentNode.SelectSingleNode("//body") ?? document.DocumentNode;
-        return HtmlEntity.DeEntitize(body.InnerText).Trim();
+        return string.Join(" ", body.DescendantsAndSelf().OfType<HtmlTextNode>().Select(t => HtmlEntity.DeEntitize(t.Text).Trim()).Where(t => t != ""));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the VelriBex volunteer API server (no such server can be had here).
-// ASP.NET Core minimal API; state in memory, seeded at start from seed.json beside the program.
+// ASP.NET Core minimal API; state in memory, seeded at start from seed.json beside the program;
+// only the sign-ins are kept, in sessions.json beside it, so a second start of the app stays signed in.
 // Start: dotnet run --project stubs/VelriBexApi -- --urls http://127.0.0.1:5081
 // Serves <base>/volunteer_app/<name> (the app's URLs with VELRIBEX_API in place of Constants.VelriBexApi)
 // and the same under /mobile_app_api/volunteer_app/<name>. Bodies are form fields; headers
@@ -26,7 +27,10 @@ var jobs = shifts.Select(s => (s.Organization, s.Event, s.Job)).Distinct().ToLis
 var signUps = seed.Signups.Select(u => new SignUp(volunteers.First(v => Same(v.Email, u.Volunteer)), shifts.First(s => s.Id == u.Shift))
     { CheckIn = At(u.Checkin), CheckOut = At(u.Checkout) }).ToList();
 var codes = new Dictionary<Volunteer, string>();
-var tokens = new Dictionary<string, Volunteer>();
+// Sign-ins outlive a restart, as a real server's sessions do; the rest of the state starts anew.
+var sessionsFile = Path.Combine(AppContext.BaseDirectory, "sessions.json");
+var tokens = (File.Exists(sessionsFile) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(sessionsFile))! : [])
+    .Where(t => Find(t.Value) != null).ToDictionary(t => t.Key, t => Find(t.Value)!);
 var messages = new List<(Volunteer From, Shift About, string Text, DateTime At)>();
 var json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 var gate = new object();
@@ -47,6 +51,7 @@ Api("POST", "authorize", (r, f) =>
     codes.Remove(v);
     var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
     tokens[token] = v;
+    File.WriteAllText(sessionsFile, JsonSerializer.Serialize(tokens.ToDictionary(t => t.Key, t => t.Value.Email)));
     return Ok("Signed in.", ("token", token), ("organizations", OrgsOf(v)));
 });
 
