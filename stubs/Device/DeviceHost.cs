@@ -140,7 +140,7 @@ public sealed class DeviceHost : IDisposable
                 case "refresh": Find<RefreshView>(Surface).IsRefreshing = true; break;
                 case "back": Back(); break;
                 case "tab": Shell.GoToAsync(Tabs.TryGetValue(rest, out var route) ? route : throw new ArgumentException($"No tab '{rest}'.")); break;
-                case "outside": (Popup ?? throw new InvalidOperationException("No popup is open.")).CloseAsync(Popup.ResultWhenUserTapsOutsideOfPopup); break;
+                case "outside": Outside(Popup ?? throw new InvalidOperationException("No popup is open.")); break;
                 default: throw new ArgumentException("Commands: tap TEXT [ITEM], type FIELD TEXT, date FIELD yyyy-mm-dd|clear, refresh, back, tab Home|Profile|Logout, outside, quit");
             }
         });
@@ -160,8 +160,7 @@ public sealed class DeviceHost : IDisposable
             {
                 throw new ArgumentException($"The alert has no button '{target}'.");
             }
-            alert = null;
-            open.Answer.SetResult(accept);
+            Answer(accept);
             return;
         }
 
@@ -191,8 +190,7 @@ public sealed class DeviceHost : IDisposable
         }
         else
         {
-            var tap = Tapped((View)element)!;
-            tap.Command?.Execute(tap.CommandParameter);
+            TapImage((Image)element);
         }
     }
 
@@ -212,22 +210,20 @@ public sealed class DeviceHost : IDisposable
 
     void Back()
     {
-        if (alert is { } open)
+        if (alert != null)
         {
-            alert = null;
-            open.Answer.SetResult(false);
+            Answer(false);
             return;
         }
         if (Popup != null)
         {
-            Popup.CloseAsync(Popup.ResultWhenUserTapsOutsideOfPopup);
+            Outside(Popup);
             return;
         }
         var arrow = Visible(Page).OfType<Image>().FirstOrDefault(i => FileName(i) == "back_arrow" && Tapped(i) != null);
         if (arrow != null)
         {
-            var tap = Tapped(arrow)!;
-            tap.Command?.Execute(tap.CommandParameter);
+            TapImage(arrow);
         }
         else if (Shell.Navigation.NavigationStack.Count > 1 || Shell.Navigation.ModalStack.Count > 0)
         {
@@ -237,6 +233,21 @@ public sealed class DeviceHost : IDisposable
         {
             throw new InvalidOperationException("Nothing to go back to.");
         }
+    }
+
+    void Answer(bool accept)
+    {
+        var answer = alert!.Value.Answer;
+        alert = null;
+        answer.SetResult(accept);
+    }
+
+    static void Outside(Popup popup) => popup.CloseAsync(popup.ResultWhenUserTapsOutsideOfPopup);
+
+    static void TapImage(Image image)
+    {
+        var tap = Tapped(image)!;
+        tap.Command?.Execute(tap.CommandParameter);
     }
 
     T Find<T>(Element scope) where T : Element =>

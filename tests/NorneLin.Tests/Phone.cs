@@ -86,9 +86,9 @@ public sealed class Phone : IDisposable
     readonly string preferences = Path.GetTempFileName();
     public readonly List<string> Toasts = [];
 
-    public Phone(Server server = null)
+    public Phone()
     {
-        Server = server ?? new Server();
+        Server = new Server();
         Environment.SetEnvironmentVariable("VELRIBEX_API", Server.Url);
         File.Delete(preferences);
         Start();
