@@ -147,13 +147,14 @@ namespace NorneLin.Helpers
                         // under that title. The key lookup is case-sensitive.
                         if (shiftDetails.TryGetValue("description", StringComparison.CurrentCulture, out JToken? descriptionToken))
                         {
-                            description = ((JValue)descriptionToken!).Value!.ToString()!;
+                            description = ((JValue)descriptionToken!).Value?.ToString() ?? "";
                         }
 
                         // Only the "shifts" key is walked; other title-level keys are ignored.
+                        // A title with no shifts can send an empty array, which is skipped.
                         foreach (KeyValuePair<string, JToken?> keyValueInner2 in shiftDetails)
                         {
-                            if (keyValueInner2.Key.Equals("shifts"))
+                            if (keyValueInner2.Key.Equals("shifts") && keyValueInner2.Value!.ToString() != "[]")
                             {
                                 foreach (KeyValuePair<string, JToken?> shiftJson in JObject.Parse(keyValueInner2.Value!.ToString()))
                                 {

@@ -33,9 +33,9 @@ namespace NorneLin.Helpers
         private static string BackgroundColor => AppInfo.RequestedTheme == AppTheme.Dark ? "#212121" : "#ffffff";
 
         /// <summary>
-        /// Only an explicit light theme gets dark text.
+        /// Only an explicit dark theme gets light text, matching the background.
         /// </summary>
-        private static string TextColor => AppInfo.RequestedTheme == AppTheme.Light ? "#212121" : "#ffffff";
+        private static string TextColor => AppInfo.RequestedTheme == AppTheme.Dark ? "#ffffff" : "#212121";
 
         /// <summary>
         /// Drops one leading line break, target="_blank", div style and class attributes, and link

@@ -172,9 +172,13 @@ public partial class AvailableShiftsViewModel : BaseViewModel, IQueryAttributabl
         }
         finally
         {
-            // OriginalShifts is rebuilt from Shifts even after a failure or an early return, so on
-            // error it ends up empty and the filter step below leaves the list as is.
-            OriginalShifts.AddRange(Shifts);
+            // OriginalShifts is rebuilt from Shifts once the fetch has cleared it; an early return
+            // keeps the loaded master list, and on error it ends up empty and the filter step
+            // below leaves the list as is.
+            if (OriginalShifts.Count == 0)
+            {
+                OriginalShifts.AddRange(Shifts);
+            }
             GetShiftsWithFilters();
             IsBusy = false;
             IsRefreshing = false;

@@ -30,6 +30,7 @@ public partial class ProfileViewModel : BaseViewModel
     readonly ILogger<ProfileViewModel> _logger;
 
     [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(FullName))]
     private ProfileDto profile;
 
     /// <summary>

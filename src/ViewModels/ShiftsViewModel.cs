@@ -264,8 +264,11 @@ namespace NorneLin.ViewModels
             {                
                 // OriginalShifts is the unfiltered master copy; it must be filled before
                 // GetShiftsWithFilters, which returns early when it is empty and would otherwise
-                // leave Shifts unfiltered.
-                OriginalShifts.AddRange(Shifts);
+                // leave Shifts unfiltered. An early return keeps the master copy already loaded.
+                if (OriginalShifts.Count == 0)
+                {
+                    OriginalShifts.AddRange(Shifts);
+                }
                 GetShiftsWithFilters();
 
                 IsBusy = false;

@@ -140,8 +140,9 @@ public sealed class DeviceHost : IDisposable
                 case "refresh": Find<RefreshView>(Surface).IsRefreshing = true; break;
                 case "back": Back(); break;
                 case "tab": Shell.GoToAsync(Tabs.TryGetValue(rest, out var route) ? route : throw new ArgumentException($"No tab '{rest}'.")); break;
+                case "network": ((ConnectivityStandIn)Connectivity.Current).NetworkAccess = rest == "off" ? NetworkAccess.None : NetworkAccess.Internet; break;
                 case "outside": Outside(Popup ?? throw new InvalidOperationException("No popup is open.")); break;
-                default: throw new ArgumentException("Commands: tap TEXT [ITEM], type FIELD TEXT, date FIELD yyyy-mm-dd|clear, refresh, back, tab Home|Profile|Logout, outside, quit");
+                default: throw new ArgumentException("Commands: tap TEXT [ITEM], type FIELD TEXT, date FIELD yyyy-mm-dd|clear, refresh, back, tab Home|Profile|Logout, network off|on, outside, quit");
             }
         });
         main.Pump(TimeSpan.Zero);

@@ -60,7 +60,7 @@ class AppInfoStandIn : IAppInfo
 class ConnectivityStandIn : IConnectivity
 {
     public IEnumerable<ConnectionProfile> ConnectionProfiles => [ConnectionProfile.Ethernet];
-    public NetworkAccess NetworkAccess => NetworkAccess.Internet;
+    public NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged { add { } remove { } }
 }
 

@@ -1,5 +1,5 @@
 // Device stand-in: runs NorneLin as a phone would, printing each screen as text and taking
-// commands on stdin (tap, type, date, refresh, back, tab, outside, quit).
+// commands on stdin (tap, type, date, refresh, back, tab, network, outside, quit).
 using NorneLin.Device;
 
 var preferences = Environment.GetEnvironmentVariable("NORNELIN_PREFERENCES")

@@ -54,6 +54,7 @@ public class JobTests
         Assert.Contains("Harbor Food Bank", screen);
         Assert.Matches(@"1\.\n   Kitchen: Dishwasher\n   \[View Details\]\n2\.\n   Kitchen: Dishwasher\n   \[Check Out\]", screen);
         Assert.Contains("   Kitchen: Prep Cook\n   " + DateTime.Today.AddDays(2).ToString("D") + "\n   9:00 AM - 1:00 PM\n   [Check In]", screen);
+        Assert.Equal(screen, phone.Do("network off", "refresh", "tap OK", "network on"));
 
         screen = phone.Do("tap search_date", "type SearchBar prep");
         Assert.DoesNotContain("Dishwasher", screen);
@@ -137,6 +138,7 @@ public class JobTests
         Assert.Contains("1.\n   Adoption Day\n   Greeter\n   [Add Shift]", screen);
         Assert.Contains("Kennel Care\n   Kennel Cleaner", screen);
         Assert.DoesNotContain("Dog Walker", screen);
+        Assert.Equal(screen, phone.Do("network off", "refresh", "tap OK", "network on"));
 
         screen = phone.Do("tap View Details 2");
         Assert.StartsWith("=== AvailableShiftDetailsPage", screen);

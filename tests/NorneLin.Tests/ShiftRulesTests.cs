@@ -1,3 +1,5 @@
+using System.Reflection;
+using Microsoft.Maui.ApplicationModel;
 using NorneLin.Helpers;
 using NorneLin.Models.VelriBex;
 
@@ -10,7 +12,9 @@ public class ShiftRulesTests
         {"success":1,"reason":"ok","data":{
           "Pantry":{"Kitchen":{"description":"d","shifts":{
             "7":{"shift_date_time":"2026-12-16 09:00 - 2026-12-16 13:00","shift_description":"<br>Bring <a target=\"_blank\" href=\"x\">gloves</a>","shift_checkin":"2026-12-16 08:55","shift_checkout":"","shift_type":"1"},
-            "x":{"shift_date_time":"2026-12-16 09:00 - 2026-12-16 13:00"}}}},
+            "x":{"shift_date_time":"2026-12-16 09:00 - 2026-12-16 13:00"}}},
+            "Closed":{"description":"c","shifts":[]},
+            "Yard":{"description":null,"shifts":{"9":{}}}},
           "Empty":[],
           "Drive":{"Driver":{"shifts":{"8":{"shift_date_time":"no dates","shift_checkin":"","shift_checkout":"2026-12-17 10:00","shift_type":"three"}}}}}}
         """;
@@ -20,7 +24,8 @@ public class ShiftRulesTests
     {
         var shifts = HelperFunctions.ParseShifts(Reply).ToList();
 
-        Assert.Equal([7, 8], shifts.Select(s => s.Id));
+        Assert.Equal([7, 9, 8], shifts.Select(s => s.Id));
+        Assert.Equal("", shifts[1].Description);
         var first = shifts[0];
         Assert.Equal(("Pantry", "Kitchen", "d"), (first.Opportunity, first.Title, first.Description));
         Assert.Equal(new DateTime(2026, 12, 16, 9, 0, 0), first.BeginDateTime);
@@ -29,7 +34,7 @@ public class ShiftRulesTests
         Assert.Equal("Bring <a href=\"x\">gloves</a>", first.ShiftDescription);
         Assert.True(first.CheckedIn);
         Assert.False(first.CheckedOut);
-        var second = shifts[1];
+        var second = shifts[2];
         Assert.Equal((default(DateTime), 0, false, true), (second.BeginDateTime.Value, second.ShiftType, second.CheckedIn, second.CheckedOut));
     }
 
@@ -40,7 +45,33 @@ public class ShiftRulesTests
         Assert.Empty(HelperFunctions.ParseShifts("""{"success":0,"reason":"no","data":{}}"""));
 
         var broken = Reply.Replace("\"Drive\":{\"Driver\":{", "\"Drive\":{\"Driver\":[1],\"Other\":{");
-        Assert.Equal([7], HelperFunctions.ParseShifts(broken).Select(s => s.Id));
+        Assert.Equal([7, 9], HelperFunctions.ParseShifts(broken).Select(s => s.Id));
+    }
+
+    [Fact]
+    public void HtmlWrapperGivesLightTextOnlyOnTheDarkBackgroundOfADarkTheme()
+    {
+        Theme.Set(AppTheme.Unspecified);
+        Assert.Contains("background-color:#ffffff;color:#212121;", WebViewHelper.GetHtmlWrapper("x"));
+        Theme.Set(AppTheme.Dark);
+        Assert.Contains("background-color:#212121;color:#ffffff;", WebViewHelper.GetHtmlWrapper("x"));
+    }
+
+    /// <summary>A phone reporting the given theme.</summary>
+    class Theme(AppTheme theme) : IAppInfo
+    {
+        public static void Set(AppTheme theme) =>
+            typeof(AppInfo).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [new Theme(theme)]);
+
+        public AppTheme RequestedTheme => theme;
+        public string PackageName => "nornelin";
+        public string Name => "NorneLin";
+        public string VersionString => "1.0";
+        public Version Version => new(1, 0);
+        public string BuildString => "1";
+        public AppPackagingModel PackagingModel => AppPackagingModel.Unpackaged;
+        public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
+        public void ShowSettingsUI() { }
     }
 
     [Fact]
