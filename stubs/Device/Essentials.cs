@@ -44,7 +44,7 @@ class DeviceDisplayStandIn : IDeviceDisplay
     public event EventHandler<DisplayInfoChangedEventArgs>? MainDisplayInfoChanged { add { } remove { } }
 }
 
-class AppInfoStandIn : IAppInfo
+public class AppInfoStandIn : IAppInfo
 {
     public string PackageName => "nornelin";
     public string Name => "NorneLin";
@@ -52,7 +52,7 @@ class AppInfoStandIn : IAppInfo
     public Version Version => new(1, 0);
     public string BuildString => "1";
     public void ShowSettingsUI() { }
-    public AppTheme RequestedTheme => AppTheme.Light;
+    public AppTheme RequestedTheme { get; set; } = AppTheme.Light;
     public AppPackagingModel PackagingModel => AppPackagingModel.Unpackaged;
     public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
 }

@@ -1,5 +1,5 @@
-using System.Reflection;
 using Microsoft.Maui.ApplicationModel;
+using NorneLin.Device;
 using NorneLin.Helpers;
 using NorneLin.Models.VelriBex;
 
@@ -51,27 +51,13 @@ public class ShiftRulesTests
     [Fact]
     public void HtmlWrapperGivesLightTextOnlyOnTheDarkBackgroundOfADarkTheme()
     {
-        Theme.Set(AppTheme.Unspecified);
+        Essentials.Install("unused", _ => { });
+        var phone = (AppInfoStandIn)AppInfo.Current;
+
+        phone.RequestedTheme = AppTheme.Unspecified;
         Assert.Contains("background-color:#ffffff;color:#212121;", WebViewHelper.GetHtmlWrapper("x"));
-        Theme.Set(AppTheme.Dark);
+        phone.RequestedTheme = AppTheme.Dark;
         Assert.Contains("background-color:#212121;color:#ffffff;", WebViewHelper.GetHtmlWrapper("x"));
-    }
-
-    /// <summary>A phone reporting the given theme.</summary>
-    class Theme(AppTheme theme) : IAppInfo
-    {
-        public static void Set(AppTheme theme) =>
-            typeof(AppInfo).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, [new Theme(theme)]);
-
-        public AppTheme RequestedTheme => theme;
-        public string PackageName => "nornelin";
-        public string Name => "NorneLin";
-        public string VersionString => "1.0";
-        public Version Version => new(1, 0);
-        public string BuildString => "1";
-        public AppPackagingModel PackagingModel => AppPackagingModel.Unpackaged;
-        public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
-        public void ShowSettingsUI() { }
     }
 
     [Fact]
