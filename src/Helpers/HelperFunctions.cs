@@ -289,6 +289,6 @@ namespace NorneLin.Helpers
         /// <summary>
         /// 35 on Android, 10 on every other platform.
         /// </summary>
-        public static float GetRadiusForBorder => IsAndroid ? 35 : 10;
+        public static float GetRadiusForBorder => IsAndroid ? Constants.AndroidRadius : Constants.DefaultRadius;
     }
 }
