@@ -164,7 +164,7 @@ namespace NorneLin.Helpers
                                     {
                                         ShiftItemDto shift = new()
                                         {
-                                            Id = Convert.ToInt32(shiftId),
+                                            Id = shiftId,
                                             CheckedIn = false,
                                             CheckedOut = false,
                                             Opportunity = opportunity,
@@ -251,9 +251,8 @@ namespace NorneLin.Helpers
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string message = e.Message;
             }
 
             return shifts;

@@ -30,7 +30,7 @@ public partial class ConfirmAddShiftViewModel: BaseViewModel
     {
       ScreenSource = ScreenSource.AvailableShifts,
       ShiftId = int.Parse(ShiftItem.ShiftId),
-      OrganizationId = ShiftItem.OrganizationId!,
+      OrganizationId = ShiftItem.OrganizationId,
     }));
   }
 }

@@ -30,7 +30,7 @@ public partial class ConfirmCancelViewModel: BaseViewModel
     WeakReferenceMessenger.Default.Send(new CancelShiftMessage(new CheckInOutMessageDto()
     {
       ShiftId = ShiftItem.Id,
-      OrganizationId = ShiftItem.OrganizationId!,
+      OrganizationId = ShiftItem.OrganizationId,
     }));
   }
 }

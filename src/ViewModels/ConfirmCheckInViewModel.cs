@@ -37,7 +37,7 @@ public partial class ConfirmCheckInViewModel: BaseViewModel
     {
       ScreenSource = ScreenSource,
       ShiftId = ShiftItem.Id,
-      OrganizationId = ShiftItem.OrganizationId!,
+      OrganizationId = ShiftItem.OrganizationId,
     }));
   }
 

@@ -36,7 +36,7 @@ public partial class ConfirmCheckOutViewModel: BaseViewModel
     {
       ScreenSource = ScreenSource,
       ShiftId = ShiftItem.Id,
-      OrganizationId = ShiftItem.OrganizationId!,
+      OrganizationId = ShiftItem.OrganizationId,
     }));
   }
 

@@ -78,7 +78,7 @@ public partial class SendMessageViewModel : BaseViewModel, IQueryAttributable
                 // the text kept.
                 await Shell.Current.GoToAsync("..");
             }
-            else if (response != null && !string.IsNullOrEmpty((response).ErrorMessage))
+            else if (response != null && !string.IsNullOrEmpty(response.ErrorMessage))
             {
                 await Shell.Current.DisplayAlert("Error!", response.ErrorMessage, "OK");
             }

@@ -320,7 +320,7 @@ namespace NorneLin.ViewModels
                     // Text matches when it appears anywhere in Title or Opportunity, ignoring
                     // case; a null field counts as no match.
                     isMatch = (shift.Title != null && shift.Title.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0) ||
-                              (shift.Opportunity != null && shift.Opportunity.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0); ;
+                              (shift.Opportunity != null && shift.Opportunity.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0);
                 }
 
                 if (isMatch)
