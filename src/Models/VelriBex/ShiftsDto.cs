@@ -184,12 +184,12 @@ public class ShiftItemDto
 				else
 				{
 					// #3
-					var v1 = $"{BeginDateTime:h:mm tt} {BeginDateTime.Value:dddd}, {BeginDateTime:M}{HelperFunctions.GetEndingForDate(BeginDateTime.Value.Day)}";
+					var begin = $"{BeginDateTime:h:mm tt} {BeginDateTime.Value:dddd}, {BeginDateTime:M}{HelperFunctions.GetEndingForDate(BeginDateTime.Value.Day)}";
 					// When the days differ, both ends repeat their time, weekday and date, joined
 					// by " - ".
-					var v2 = $"{EndDateTime:h:mm tt} {EndDateTime.Value:dddd}, {EndDateTime:M}{HelperFunctions.GetEndingForDate(EndDateTime.Value.Day)}";
+					var end = $"{EndDateTime:h:mm tt} {EndDateTime.Value:dddd}, {EndDateTime:M}{HelperFunctions.GetEndingForDate(EndDateTime.Value.Day)}";
 
-					return $"{v1} - {v2}";
+					return $"{begin} - {end}";
 				}
 			}
 

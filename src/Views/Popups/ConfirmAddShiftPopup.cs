@@ -27,11 +27,11 @@ public partial class ConfirmAddShiftPopup : Popup
         {
             // Outside Android the add button does not close the popup; it stays open until a
             // CloseAddShiftPopupMessage arrives.
-            WeakReferenceMessenger.Default.Register<CloseAddShiftPopupMessage>(this, async (r, m) => await OnCloseCancelMessageReceivedAsync(m));
+            WeakReferenceMessenger.Default.Register<CloseAddShiftPopupMessage>(this, async (r, m) => await OnCloseAddShiftMessageReceivedAsync(m));
         }
     }
 
-    private async Task OnCloseCancelMessageReceivedAsync(CloseAddShiftPopupMessage message)
+    private async Task OnCloseAddShiftMessageReceivedAsync(CloseAddShiftPopupMessage message)
     {
         // A false value leaves the popup open.
         if (message.Value)
