@@ -1,10 +1,10 @@
 namespace NorneLin.Tests;
 
-/// <summary>One test a job, J1 to J12, through the app as MauiProgram joins it, on the stand-ins.</summary>
+/// <summary>One test a job, through the app as MauiProgram joins it, on the stand-ins.</summary>
 public class JobTests
 {
     [Fact]
-    public void J1_StartLandsOnLoginThenOnHomeOnceSignedIn()
+    public void StartLandsOnLoginThenOnHomeOnceSignedIn()
     {
         using var phone = new Phone();
         Assert.StartsWith("=== LoginPage", phone.Screen);
@@ -17,7 +17,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_SignInWithTheEmailedCodeLeadsHome()
+    public void SignInWithTheEmailedCodeLeadsHome()
     {
         using var phone = new Phone();
         var screen = phone.Do("type emailAddress ana@example.org", "tap Continue");
@@ -30,7 +30,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_HomeListsTheOrganizationsOfWhoeverSignedIn()
+    public void HomeListsTheOrganizationsOfWhoeverSignedIn()
     {
         using var phone = new Phone();
         var screen = phone.SignIn();
@@ -46,7 +46,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_MyShiftsListsByStartTimeAndFilters()
+    public void MyShiftsListsByStartTimeAndFilters()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -65,7 +65,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_DetailsShowTheShiftAndItsCheckIn()
+    public void DetailsShowTheShiftAndItsCheckIn()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -79,7 +79,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_CheckInAndOutReachTheServer()
+    public void CheckInAndOutReachTheServer()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -100,7 +100,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_CancelDropsTheShiftAndGoesBack()
+    public void CancelDropsTheShiftAndGoesBack()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -115,7 +115,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_SendMessageToTheOrganizer()
+    public void SendMessageToTheOrganizer()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -129,7 +129,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_AvailableShiftsShowOpenShiftsAndTheirDetails()
+    public void AvailableShiftsShowOpenShiftsAndTheirDetails()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -147,7 +147,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_AddShiftThenItIsMine()
+    public void AddShiftThenItIsMine()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -161,7 +161,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_EditProfileSavesAndShowsTheNewValues()
+    public void EditProfileSavesAndShowsTheNewValues()
     {
         using var phone = new Phone();
         phone.SignIn();
@@ -175,7 +175,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_LogOutClearsTheSignInAndShowsLogin()
+    public void LogOutClearsTheSignInAndShowsLogin()
     {
         using var phone = new Phone();
         phone.SignIn();
